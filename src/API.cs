@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
+using System.Web.Script.Serialization;
 
 namespace WebFlashHub
 {
@@ -32,7 +33,14 @@ namespace WebFlashHub
             if (string.IsNullOrEmpty(data))
                 return default(T);
             Console.WriteLine("-> get data: " + url + " --> " + data);
-            return default(T);
+            try
+            {
+                return new JavaScriptSerializer().Deserialize<T>(data);
+            }
+            catch
+            {
+                return default(T);
+            }
         }
     }
 }
