@@ -10,7 +10,7 @@ namespace WebFlashHub
 {
     public class MainWindowViewModel : PropertyChangeBase
     {
-        private const string DOWNLOAD_LINK = "https://downloads.games-hub.example/hubflash/";
+        private readonly static string DOWNLOAD_LINK = Properties.Settings.Default.DownloadLink;
 
         #region Public
         public int downloadProgress

@@ -12,5 +12,23 @@ namespace WebFlashHub.Properties {
                 return defaultInstance;
             }
         }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://flash.games-hub.example/")]
+        public string Domain {
+            get {
+                return ((string)(this["Domain"]));
+            }
+        }
+        
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("https://downloads.games-hub.example/hubflash/")]
+        public string DownloadLink {
+            get {
+                return ((string)(this["DownloadLink"]));
+            }
+        }
     }
 }
