@@ -99,7 +99,7 @@ namespace WebFlashHub
                 }
                 catch
                 {
-                    break;
+                    return;
                 }
             }
             while (isMoreToRead && !canceled);

@@ -102,16 +102,21 @@ namespace WebFlashHub
 
                     httpClient.ProgressChanged += downloadProgressAction;
                     httpClient.DownloadCompleted += downloadedAction;
+                    Action cancelAction = () =>
+                    {
+                        httpClient.Cancel();
+                    };
                     if (eventObj != null)
                     {
-                        eventObj.cancelEvent += () =>
-                        {
-                            httpClient.Cancel();
-                        };
+                        eventObj.cancelEvent += cancelAction;
                     }
                     await httpClient.StartDownload();
                     httpClient.ProgressChanged -= downloadProgressAction;
                     httpClient.DownloadCompleted -= downloadedAction;
+                    if (eventObj != null)
+                    {
+                        eventObj.cancelEvent -= cancelAction;
+                    }
                     return downloadData;
                 }
             }
@@ -123,6 +128,7 @@ namespace WebFlashHub
 
         public static async Task<byte[]> DownloadAsync(string uri, Action<long, long> downloadProgressCallback = null, DownloadEventObject eventObj = null)
         {
+            Action cancelAction = null;
             try
             {
                 using (System.Net.WebClient webClient = new System.Net.WebClient())
@@ -135,10 +141,11 @@ namespace WebFlashHub
                     webClient.DownloadProgressChanged += downloadProgressAction;
                     if (eventObj != null)
                     {
-                        eventObj.cancelEvent += () =>
+                        cancelAction = () =>
                         {
                                 webClient.CancelAsync();
                         };
+                        eventObj.cancelEvent += cancelAction;
                     }
 
                     byte[] readyData = await webClient.DownloadDataTaskAsync(_uri);
@@ -148,6 +155,13 @@ namespace WebFlashHub
             }
             catch
             {
+            }
+            finally
+            {
+                if (eventObj != null)
+                {
+                    eventObj.cancelEvent -= cancelAction;
+                }
             }
             return null;
         }

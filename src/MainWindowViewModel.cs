@@ -102,9 +102,9 @@ namespace WebFlashHub
                 process.StartInfo = startInfo;
                 process.Start();
             }
-            catch
+            catch (Exception ex)
             {
-
+                MessageBox.Show(ex.Message);
             }
         }
 

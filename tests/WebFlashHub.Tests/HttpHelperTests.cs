@@ -37,7 +37,7 @@ namespace WebFlashHub.Tests
         }
 
         [Fact]
-        public async Task HttpDownloadAsync_ReturnsNullWhenCanceledOrMissing()
+        public async Task HttpDownloadAsync_ReturnsNullWhenCanceledMissingOrCutOff()
         {
             using (var server = InstallerServer())
             {
@@ -48,6 +48,13 @@ namespace WebFlashHub.Tests
 
                 Assert.Null(await HttpHelper.HttpDownloadAsync(server.Url + "hubflash/missing.msi"));
             }
+            using (var dropping = new LocalServer(c =>
+            {
+                c.Response.ContentLength64 = Installer.Length;
+                c.Response.OutputStream.Write(Installer, 0, Installer.Length / 2);
+                c.Response.Abort();
+            }))
+                Assert.Null(await HttpHelper.HttpDownloadAsync(dropping.Url + "hubflash/PortalHubSetup.msi"));
         }
 
         [Fact]
