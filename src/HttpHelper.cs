@@ -59,8 +59,7 @@ namespace WebFlashHub
             webRequest.AutomaticDecompression = DecompressionMethods.GZip | DecompressionMethods.Deflate;
             try
             {
-                WebResponse response = await webRequest.GetResponseAsync();
-                using (HttpWebResponse webResponse = (HttpWebResponse)response)
+                using (HttpWebResponse webResponse = (HttpWebResponse)await webRequest.GetResponseAsync())
                 {
                     using (Stream stream = webResponse.GetResponseStream())
                     {
@@ -84,7 +83,6 @@ namespace WebFlashHub
                 using (HttpClientDownloadWithProgress httpClient = new HttpClientDownloadWithProgress(uri))
                 {
                     byte[] downloadData = null;
-                    var _uri = new Uri(uri);
                     HttpClientDownloadWithProgress.ProgressChangedHandler downloadProgressAction =
                         (total, downloaded, percent)=>
                         {
@@ -219,8 +217,7 @@ namespace WebFlashHub
                     await requestBody.WriteAsync(dataBytes, 0, dataBytes.Length);
                 }
 
-                WebResponse response1 = await request.GetResponseAsync();
-                using (HttpWebResponse response = (HttpWebResponse)response1)
+                using (HttpWebResponse response = (HttpWebResponse)await request.GetResponseAsync())
                 {
                     using (Stream stream = response.GetResponseStream())
                     {
