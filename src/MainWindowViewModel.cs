@@ -73,8 +73,7 @@ namespace WebFlashHub
 
         public static string GetLocalPath()
         {
-            var shell = Environment.SpecialFolder.ApplicationData;
-            var appDataPath = Environment.GetFolderPath(shell);
+            var appDataPath = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             string localPath = Path.Combine(appDataPath, "MelriRiaFlashHub");
             if (!Directory.Exists(localPath))
             {
@@ -161,8 +160,7 @@ namespace WebFlashHub
             byte[] exeData = null;
             do
             {
-                string download_link = DOWNLOAD_LINK;
-                string msi_file_url = Path.Combine(download_link, "PortalHubSetup.msi");
+                string msi_file_url = Path.Combine(DOWNLOAD_LINK, "PortalHubSetup.msi");
                 msiData = await HttpHelper.HttpDownloadAsync(msi_file_url, (received_bytes, total_bytes) =>
                 {
                     long progress = total_bytes > 0 ? received_bytes * 70 / total_bytes : 0;
@@ -174,7 +172,7 @@ namespace WebFlashHub
                     await Task.Delay(100);
                     continue;
                 }
-                string exe_file_url = Path.Combine(download_link, "setup.exe");
+                string exe_file_url = Path.Combine(DOWNLOAD_LINK, "setup.exe");
                 exeData = await HttpHelper.HttpDownloadAsync(exe_file_url, (received_bytes, total_bytes) => 
                 {
                     long progress = (total_bytes > 0 ? received_bytes * 30 / total_bytes : 0) + 70;
